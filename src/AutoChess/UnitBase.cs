@@ -4,7 +4,6 @@ using Game.Managers;
 using AutoChess.Model;
 using System.Collections.Generic;
 using System.Linq;
-using AutoChess.Model.Misc;
 using UnityEngine;
 
 namespace AutoChess
@@ -207,7 +206,7 @@ namespace AutoChess
 
         private void Die()
         {
-            SoundManager.PlaySoundAtPosition(deadSound, transform.position, Game.Managers.SoundManager.SoundType.Sound);
+            SoundManager.PlaySoundAtPosition(deadSound, transform.position, SoundManager.SoundType.Sound);
 
             parameters.health = 0;
             currentState = State.Dead;
@@ -279,7 +278,7 @@ namespace AutoChess
                 animator.SetTrigger(jumpTriggerName);
             }
 
-            SoundManager.PlaySoundAtPosition(jumpSound, transform.position, Game.Managers.SoundManager.SoundType.Sound);
+            SoundManager.PlaySoundAtPosition(jumpSound, transform.position, SoundManager.SoundType.Sound);
 
             transform.DOJump(new Vector3(targetPosition.x, targetPosition.y, targetPosition.z), distance * jumpForce, 1,
                 norm).OnComplete(() =>
