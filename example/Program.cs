@@ -89,9 +89,9 @@ public static class Program
         }
         if (scene.Shop.gameObject.activeInHierarchy)
         {
-            Console.WriteLine("shop: " + string.Join(" | ", scene.ShopItems.Select((x, i) => x.gameObject.activeSelf
-                ? $"buy{i} {x.GetComponentsInChildren<UnityEngine.UI.Text>()[0].text} ({x.GetComponentsInChildren<UnityEngine.UI.Text>()[1].text}) {x.GetComponentsInChildren<UnityEngine.UI.Text>()[2].text}"
-                : $"buy{i} sold")));
+            string Offer(UnityEngine.UI.Text[] texts) => $"{texts[0].text} ({texts[1].text}) {texts[2].text}";
+            Console.WriteLine("shop: " + string.Join(" | ", scene.ShopItems.Select((x, i) =>
+                $"buy{i} " + (x.gameObject.activeSelf ? Offer(x.GetComponentsInChildren<UnityEngine.UI.Text>()) : "sold"))));
         }
         var health = typeof(UnitBase).GetField("parameters", BindingFlags.Instance | BindingFlags.NonPublic);
         var cells = Enumerable.Range(0, 64).Select(i => scene.Field.GetCellByCoord(new CellCoords { x = i / 8, y = i % 8 })).Concat(scene.Slots);
