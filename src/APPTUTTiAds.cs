@@ -42,11 +42,14 @@ public class APPTUTTiAds : MonoBehaviour
     {
         Debug.Log("onpause");
         // Hands the current Unity activity to the SDK's pause hook.
-        AndroidJavaClass playerClass = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject> ("currentActivity");
-        AndroidJavaClass superADManagerClass = new AndroidJavaClass("com.apptutti.superad.SuperADManager");
-        AndroidJavaObject adManager = superADManagerClass.CallStatic<AndroidJavaObject>("getInstance");
-        adManager.Call("onPause", activity);
+        // Android only, as the other SDK calls; the using declarations release the JNI references.
+        if(Application.platform == RuntimePlatform.Android){
+            using AndroidJavaClass playerClass = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
+            using AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject> ("currentActivity");
+            using AndroidJavaClass superADManagerClass = new AndroidJavaClass("com.apptutti.superad.SuperADManager");
+            using AndroidJavaObject adManager = superADManagerClass.CallStatic<AndroidJavaObject>("getInstance");
+            adManager.Call("onPause", activity);
+        }
     }
 
     // send to SDK to complete onResume
@@ -54,11 +57,14 @@ public class APPTUTTiAds : MonoBehaviour
     {
         Debug.Log("onresume");
         // Hands the current Unity activity to the SDK's resume hook.
-        AndroidJavaClass playerClass = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject> ("currentActivity");
-        AndroidJavaClass superADManagerClass = new AndroidJavaClass("com.apptutti.superad.SuperADManager");
-        AndroidJavaObject adManager = superADManagerClass.CallStatic<AndroidJavaObject>("getInstance");
-        adManager.Call("onResume", activity);
+        // Android only, as the other SDK calls; the using declarations release the JNI references.
+        if(Application.platform == RuntimePlatform.Android){
+            using AndroidJavaClass playerClass = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
+            using AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject> ("currentActivity");
+            using AndroidJavaClass superADManagerClass = new AndroidJavaClass("com.apptutti.superad.SuperADManager");
+            using AndroidJavaObject adManager = superADManagerClass.CallStatic<AndroidJavaObject>("getInstance");
+            adManager.Call("onResume", activity);
+        }
     }
 
     //Initialization on Game Launch
@@ -66,11 +72,11 @@ public class APPTUTTiAds : MonoBehaviour
     {
         // On every other platform this does nothing.
         if(Application.platform == RuntimePlatform.Android){
-            // The using blocks release the JNI references to the player class, activity and
-            // manager.
+            // The using blocks and declarations release the JNI references to the player class,
+            // activity, manager class and manager.
             using (AndroidJavaClass playerClass = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
                 using (AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject> ("currentActivity")) {
-                    AndroidJavaClass superADManagerClass = new AndroidJavaClass("com.apptutti.superad.SuperADManager");
+                    using AndroidJavaClass superADManagerClass = new AndroidJavaClass("com.apptutti.superad.SuperADManager");
                     using (AndroidJavaObject adManager = superADManagerClass.CallStatic<AndroidJavaObject>("getInstance")) {
                         Debug.Log("Init");
                         // Pass this object's name to the SDK so that its callbacks reach this object
@@ -96,7 +102,7 @@ public class APPTUTTiAds : MonoBehaviour
         if(Application.platform == RuntimePlatform.Android){
             using (AndroidJavaClass playerClass = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
                 using (AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject> ("currentActivity")) {
-                    AndroidJavaClass superADManagerClass = new AndroidJavaClass("com.apptutti.superad.SuperADManager");
+                    using AndroidJavaClass superADManagerClass = new AndroidJavaClass("com.apptutti.superad.SuperADManager");
                     using (AndroidJavaObject adManager = superADManagerClass.CallStatic<AndroidJavaObject>("getInstance")) {
                         Debug.Log("show Banner");
                         adManager.Call("BannerAds",activity);
@@ -114,7 +120,7 @@ public class APPTUTTiAds : MonoBehaviour
         if(Application.platform == RuntimePlatform.Android){
             using (AndroidJavaClass playerClass = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
                 using (AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject> ("currentActivity")) {
-                    AndroidJavaClass superADManagerClass = new AndroidJavaClass("com.apptutti.superad.SuperADManager");
+                    using AndroidJavaClass superADManagerClass = new AndroidJavaClass("com.apptutti.superad.SuperADManager");
                     using (AndroidJavaObject adManager = superADManagerClass.CallStatic<AndroidJavaObject>("getInstance")) {
                         Debug.Log("load Video");
                         adManager.Call("video",activity);
@@ -138,7 +144,7 @@ public class APPTUTTiAds : MonoBehaviour
         if(Application.platform == RuntimePlatform.Android){
             using (AndroidJavaClass playerClass = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
                 using (AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject> ("currentActivity")) {
-                    AndroidJavaClass superADManagerClass = new AndroidJavaClass("com.apptutti.superad.SuperADManager");
+                    using AndroidJavaClass superADManagerClass = new AndroidJavaClass("com.apptutti.superad.SuperADManager");
                     using (AndroidJavaObject adManager = superADManagerClass.CallStatic<AndroidJavaObject>("getInstance")) {
                         Debug.Log("load Ins");
                         // posId goes to the SDK unchanged.
@@ -157,7 +163,7 @@ public class APPTUTTiAds : MonoBehaviour
                 using (AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject> ("currentActivity")) {
                     // The exit flow goes through ChannelManager, not SuperADManager, even though
                     // the variable is named adManager.
-                    AndroidJavaClass channelManagerClass = new AndroidJavaClass("com.apptutti.superad.ChannelManager");
+                    using AndroidJavaClass channelManagerClass = new AndroidJavaClass("com.apptutti.superad.ChannelManager");
                     using (AndroidJavaObject adManager = channelManagerClass.CallStatic<AndroidJavaObject>("getInstance")) {
                         Debug.Log("Exit");
                         adManager.Call("ExitGame",activity);

@@ -25,6 +25,19 @@ public class JobTests : GameTest
         Assert.All(S.ShopItems, x => Assert.True(x.gameObject.activeSelf && x.GetDef() != null));
         Assert.True(S.StartButton.activeInHierarchy);
         Assert.False(S.PauseButton.activeInHierarchy);
+
+        var knight = Buy("knight");
+        Assert.True(Press("start"));
+        Assert.Equal("Health: 99", S.Health.text);
+        var cell = GameObject.Find("Cell_0_0");
+        S.Game.Restart();
+        Scene.Run(0.1f);
+        Assert.False(knight);
+        Assert.Null(GameObject.Find("krip(Clone)"));
+        Assert.False(cell);
+        Assert.NotNull(GameObject.Find("Cell_0_0"));
+        Assert.Equal(8, S.Field.GetEmptySlots().Count);
+        Assert.Equal("0/1", S.Chess.text);
     }
 
     [Fact]
@@ -111,6 +124,14 @@ public class JobTests : GameTest
         Assert.Null(UnitAt("Cell_1_0"));
         Assert.Null(UnitAt("Cell_2_0"));
         Assert.Equal("Level: 2", S.Level.text);
+
+        var merged = UnitAt("Cell_0_0");
+        Assert.True(Press("start"));
+        var krip = GameObject.Find("krip(Clone)").GetComponent<UnitBase>();
+        merged.GetDef().paramsPerLevel.RemoveRange(1, 2);
+        krip.GetDef().paramsPerLevel.RemoveRange(1, 2);
+        FightRound();
+        Assert.Contains("victory", merged.GetComponentInChildren<Animator>().triggers);
     }
 
     [Fact]

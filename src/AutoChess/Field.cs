@@ -26,6 +26,7 @@ namespace AutoChess
 
         public void Init()
         {
+            occupedCells.Clear();
             foreach (var item in slotCells)
             {
                 // A slot's x is its index in the list and its y is -1. A slot listed twice makes
@@ -38,7 +39,7 @@ namespace AutoChess
             {
                 if (item != null)
                 {
-                    Destroy(item);
+                    Destroy(item.gameObject);
                 }
             }
 

@@ -104,6 +104,14 @@ namespace AutoChess
 
         public void Restart()
         {
+            // Units of an earlier match leave the scene before the board is rebuilt.
+            Unselect();
+            DeleteEnimies();
+            foreach (UnitBase unit in playerUnits)
+            {
+                Destroy(unit.gameObject);
+            }
+            playerUnits.Clear();
             field.Init();
             currentState = GameState.Prepare;
             currentTime  = 0.0f;
@@ -172,11 +180,12 @@ namespace AutoChess
                 info.name      = selectedUnit.GetDef().unitId;
                 info.def       = selectedUnit.GetDef();
                 info.level     = selectedUnit.GetLevel();
-                // paramsPerLevel must hold an entry for every level the unit can reach. The panel
-                // shows full health, not current health.
-                info.maxHealth = selectedUnit.GetDef().paramsPerLevel[info.level].health;
+                // Levels past the last paramsPerLevel entry reuse it, as in UnitBase.Init. The
+                // panel shows full health, not current health.
+                int levelParams = Mathf.Min(info.level, selectedUnit.GetDef().paramsPerLevel.Count - 1);
+                info.maxHealth = selectedUnit.GetDef().paramsPerLevel[levelParams].health;
                 info.health    = info.maxHealth;
-                info.damage    = selectedUnit.GetDef().paramsPerLevel[info.level].damage;
+                info.damage    = selectedUnit.GetDef().paramsPerLevel[levelParams].damage;
                 string race    = Managers.Localization.LocalizationManager.Instance.Translate(selectedUnit.GetDef().unitRace.ToString());
                 string type    = Managers.Localization.LocalizationManager.Instance.Translate(selectedUnit.GetDef().unitType.ToString());
                 info.descr     = race + " " + type;

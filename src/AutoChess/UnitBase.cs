@@ -169,8 +169,8 @@ namespace AutoChess
             }
 
             parameters.health -= value;
-            // Max health reads the table with the raw level, unlike Init, which clamps it.
-            OnTakeDamage(this, parameters.health, def.paramsPerLevel[level].health);
+            // Max health reads the table with the level clamped as in Init.
+            OnTakeDamage(this, parameters.health, def.paramsPerLevel[Mathf.Min(level, def.paramsPerLevel.Count - 1)].health);
 
             if (parameters.health <= 0)
             {
@@ -385,7 +385,7 @@ namespace AutoChess
             SoundManager.PlaySoundAtPosition(attackSound, transform.position, SoundManager.SoundType.Sound);
             transform.LookAt(target.transform);
             animator.SetTrigger(attackTriggerName);
-            target.TakeDamage(def.paramsPerLevel[level].damage);
+            target.TakeDamage(def.paramsPerLevel[Mathf.Min(level, def.paramsPerLevel.Count - 1)].damage);
             // Same randomised cooldown as when selecting a target.
             attackTime = Mathf.Max(def.attackCooldown, minAttackCooldown) + UnityEngine.Random.Range(-0.2f, minAttackCooldown);
         }

@@ -54,7 +54,7 @@ public class UnitDef : ScriptableObject
     public int              moveDistance = 3;
     public int              attackDistance = 1;
     /// <summary>
-    /// Indexed by unit level, 0 to 2, so it needs an entry for each.
+    /// Indexed by unit level, 0 to 2; levels past the last entry reuse it. Must not be empty.
     /// </summary>
     public List<UnitParams> paramsPerLevel = new List<UnitParams>();
     /// <summary>
