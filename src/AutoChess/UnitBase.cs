@@ -385,7 +385,7 @@ namespace AutoChess
             SoundManager.PlaySoundAtPosition(attackSound, transform.position, SoundManager.SoundType.Sound);
             transform.LookAt(target.transform);
             animator.SetTrigger(attackTriggerName);
-            target.TakeDamage(def.paramsPerLevel[Mathf.Min(level, def.paramsPerLevel.Count - 1)].damage);
+            target.TakeDamage(parameters.damage);
             // Same randomised cooldown as when selecting a target.
             attackTime = Mathf.Max(def.attackCooldown, minAttackCooldown) + UnityEngine.Random.Range(-0.2f, minAttackCooldown);
         }
