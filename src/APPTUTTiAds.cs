@@ -161,12 +161,11 @@ public class APPTUTTiAds : MonoBehaviour
         if(Application.platform == RuntimePlatform.Android){
             using (AndroidJavaClass playerClass = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
                 using (AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject> ("currentActivity")) {
-                    // The exit flow goes through ChannelManager, not SuperADManager, even though
-                    // the variable is named adManager.
+                    // The exit flow goes through ChannelManager, not SuperADManager.
                     using AndroidJavaClass channelManagerClass = new AndroidJavaClass("com.apptutti.superad.ChannelManager");
-                    using (AndroidJavaObject adManager = channelManagerClass.CallStatic<AndroidJavaObject>("getInstance")) {
+                    using (AndroidJavaObject channelManager = channelManagerClass.CallStatic<AndroidJavaObject>("getInstance")) {
                         Debug.Log("Exit");
-                        adManager.Call("ExitGame",activity);
+                        channelManager.Call("ExitGame",activity);
                     }
                 }
             }
