@@ -75,8 +75,8 @@ namespace AutoChess
             currentState = State.Idle;
             // Level is clamped to the last defined entry, so levels past the table reuse the top
             // stats.
-            var levelIncSpeed = Mathf.Min(level, def.paramsPerLevel.Count - 1);
-            parameters = new UnitParams(def.paramsPerLevel[levelIncSpeed]);
+            var levelParams = Mathf.Min(level, def.paramsPerLevel.Count - 1);
+            parameters = new UnitParams(def.paramsPerLevel[levelParams]);
 
             if (level == 1)
             {
@@ -109,7 +109,7 @@ namespace AutoChess
             // Cooldown is at least 0.2s plus jitter in [-0.2, 0.2); with cooldown 1 the first hit
             // comes after 0.8 to 1.2s.
             attackTime = Mathf.Max(def.attackCooldown, minAttackCooldown) +
-                         UnityEngine.Random.Range(-0.2f, minAttackCooldown);
+                         UnityEngine.Random.Range(-minAttackCooldown, minAttackCooldown);
 
             //SEEK NEAREST TARGET
             var nearestDistance = float.PositiveInfinity;
@@ -190,8 +190,8 @@ namespace AutoChess
         public void Ressurect()
         {
             currentState = State.Idle;
-            var levelIncSpeed = Mathf.Min(level, def.paramsPerLevel.Count - 1);
-            parameters = new UnitParams(def.paramsPerLevel[levelIncSpeed]);
+            var levelParams = Mathf.Min(level, def.paramsPerLevel.Count - 1);
+            parameters = new UnitParams(def.paramsPerLevel[levelParams]);
 
             if (initialCell == null)
             {
@@ -280,7 +280,7 @@ namespace AutoChess
 
             SoundManager.PlaySoundAtPosition(jumpSound, transform.position, SoundManager.SoundType.Sound);
 
-            transform.DOJump(new Vector3(targetPosition.x, targetPosition.y, targetPosition.z), distance * jumpForce, 1,
+            transform.DOJump(targetPosition, distance * jumpForce, 1,
                 norm).OnComplete(() =>
             {
                 // The requested state applies only on landing; until then the unit stays Jumping.
@@ -387,7 +387,7 @@ namespace AutoChess
             animator.SetTrigger(attackTriggerName);
             target.TakeDamage(parameters.damage);
             // Same randomised cooldown as when selecting a target.
-            attackTime = Mathf.Max(def.attackCooldown, minAttackCooldown) + UnityEngine.Random.Range(-0.2f, minAttackCooldown);
+            attackTime = Mathf.Max(def.attackCooldown, minAttackCooldown) + UnityEngine.Random.Range(-minAttackCooldown, minAttackCooldown);
         }
     }
 }
