@@ -17,7 +17,7 @@ public class AdsManager : MonoBehaviour
     public void ToggleBanner(bool showBanner)
     {
         // Banner stays off whenever ads are disabled, whatever is requested.
-        BannerEnabled = !AdsProfiler.AdsEnabled  ? false : showBanner;
+        BannerEnabled = AdsProfiler.AdsEnabled && showBanner;
         if (BannerEnabled)
         {
             UpdateBannerSize();

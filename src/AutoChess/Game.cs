@@ -40,7 +40,7 @@ namespace AutoChess
         private int        level                = 0;
         private float      exp                  = 0;
         private int        gold                 = 1;
-        private int        health               = 100;
+        private int        health               = maxHealth;
         private ArtefactManager artefactManager = null;
         
 
@@ -500,9 +500,9 @@ namespace AutoChess
                 GameUI.instance.UpdateChess(GetActiveChessCount(), GetMaxChessCount());
             }
 
-            List<UnitBase> playerUnitsInField = new List<UnitBase>(playerUnits.FindAll(x => x.IsOnField()));
-            playerUnitsInField.AddRange(enemyUnits);
-            GameUI.instance.CreateHealthDisplays(playerUnitsInField);
+            List<UnitBase> unitsInField = playerUnits.FindAll(x => x.IsOnField());
+            unitsInField.AddRange(enemyUnits);
+            GameUI.instance.CreateHealthDisplays(unitsInField);
 
             UpdateUnitTargets();
             GameUI.instance.ShowShop(false);
