@@ -199,8 +199,7 @@ namespace AutoChess.UI
 
             descrText.text = info.descr;
             descrText.font = LocalizationManager.Instance.GetFontForCurrentLanguage();
-            var name = LocalizationManager.Instance.Translate(info.name);
-            nameText.text = name;
+            nameText.text = LocalizationManager.Instance.Translate(info.name);
             nameText.font = LocalizationManager.Instance.GetFontForCurrentLanguage();
             UpdateLevel(info.level);
             UpdateHealth(info.health, info.maxHealth);
@@ -252,8 +251,7 @@ namespace AutoChess.UI
             hint.gameObject.SetActive(true);
             if (!string.IsNullOrEmpty(text))
             {
-                var hintText = LocalizationManager.Instance.Translate(text);
-                hint.text = hintText;
+                hint.text = LocalizationManager.Instance.Translate(text);
                 hint.font = LocalizationManager.Instance.GetFontForCurrentLanguage();
             }
         }
@@ -334,8 +332,7 @@ namespace AutoChess.UI
         public void UpdateStatus(GameState status)
         {
             var info = roundInfos.Find(x => x.state == status);
-            var text = LocalizationManager.Instance.Translate(status.ToString());
-            gameStatusText.text = text;
+            gameStatusText.text = LocalizationManager.Instance.Translate(status.ToString());
             gameStatusText.font = LocalizationManager.Instance.GetFontForCurrentLanguage();
             // The status text is set before the lookup so it still updates when no colour entry
             // exists for the state.

@@ -30,8 +30,7 @@ namespace AutoChess.UI
             def = info.def;
 
             caprion.color = info.color;
-            var caprionText = LocalizationManager.Instance.Translate(def.unitId);
-            caprion.text = caprionText;
+            caprion.text = LocalizationManager.Instance.Translate(def.unitId);
             caprion.font = LocalizationManager.Instance.GetFontForCurrentLanguage();
             var unitType = LocalizationManager.Instance.Translate(def.unitType.ToString());
             var unitRace = LocalizationManager.Instance.Translate(def.unitRace.ToString());
